@@ -92,12 +92,9 @@ namespace KerbalUI
             try
             {
                 var selectables = UnityEngine.Object.FindObjectsOfType<Selectable>();
-                // The setting is read once per pass so every control in a scan sees the same
-                // value.
-                var expectedStyleText = styleText;
                 var changed = 0;
                 for (var i = 0; i < selectables.Length; i++)
-                    if (Style(selectables[i], expectedStyleText))
+                    if (Style(selectables[i], styleText))
                         changed++;
 
                 if (debugLogging && changed > 0)
