@@ -165,13 +165,12 @@ namespace KerbalUI
                 return;
 
             var texts = root.GetComponentsInChildren<Text>(true);
-            int i;
-            for (i = 0; i < texts.Length; i++)
+            for (var i = 0; i < texts.Length; i++)
                 if (IsNeutral(texts[i].color))
                     texts[i].color = TextColor;
 
             var tmps = root.GetComponentsInChildren<TMPro.TMP_Text>(true);
-            for (i = 0; i < tmps.Length; i++)
+            for (var i = 0; i < tmps.Length; i++)
                 if (IsNeutral(tmps[i].color))
                     tmps[i].color = TextColor;
         }
